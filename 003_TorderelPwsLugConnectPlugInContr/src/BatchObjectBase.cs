@@ -14,5 +14,9 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business
     [DataContract]
     public class BatchObjectBase : ServiceBusObject
     {
+        /// <summary>
+        /// The name of the list property that each batch type declares with its own element type.
+        /// </summary>
+        public const string BatchList = nameof(BatchList);
     }
 }
