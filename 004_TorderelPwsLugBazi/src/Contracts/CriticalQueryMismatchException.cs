@@ -2,9 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Diagnostics.CodeAnalysis;
 
-using Torderel.Pws.Basis.Dbm.Export;
 using Torderel.Pws.Lug.Bazi.Dmt;
-using Torderel.Pws.Lug.Bazi.Util;
 
 namespace Torderel.Pws.Lug.Bazi.Contracts
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torderel.Framework.ServiceBus.Contracts;
-using Torderel.Framework.Windows.Forms;
 using Torderel.Pws.Lug.Bazi.Dmt;
-using Torderel.Pws.Lug.Bazi.Lug;
 
 namespace Torderel.Pws.Lug.Bazi.Contracts
 {

@@ -15,7 +15,6 @@ using Torderel.Framework.ServiceBus.Contracts;
 using Torderel.Framework.WorkItemModel;
 using Torderel.Pws.Basis.Dbm.Interface.DataSvc.BusinessProvider;
 using Torderel.Pws.Basis.Dbm.Interface.DataSvc.ShuttleFileContent;
-using Torderel.Pws.Basis.Dbm.Model;
 using Torderel.Framework.Diagnostics;
 using System.Globalization;
 using Torderel.Pws.Lug.Bazi.Config;

@@ -16,7 +16,6 @@ using Torderel.Framework.Diagnostics;
 using Torderel.Pws.Basis.Dbm.Interface.DataSvc.ShuttleFileContent;
 using Torderel.Pws.Lug.Bazi.Data;
 using Torderel.Pws.Lug.Bazi.Framework.Collections;
-using Torderel.Framework.Patching.Compatibility;
 
 namespace Torderel.Pws.Lug.Bazi.Dmt
 {

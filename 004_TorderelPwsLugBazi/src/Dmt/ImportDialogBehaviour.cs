@@ -6,10 +6,8 @@
 #region Usings
 
 using Torderel.Framework.ServiceBus.Contracts;
-using Torderel.Pws.Basis.Dbm.Interface.DataSvc.Puller;
 using Torderel.Pws.Basis.Dbm.Interface.UI.Import;
 using Torderel.Framework.WorkItemModel;
-using Torderel.Pws.Basis.Dbm.Model;
 using System;
 using System.Globalization;
 

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the framework's real-time tracing: a scope around one traced operation, named by
  * its op code and a text. It writes its start and its end with the time taken to the trace
- * listeners of System.Diagnostics.
+ * listeners of System.Diagnostics, and Done marks the operation as finished without a fault.
  */
 using System;
 using System.Diagnostics;
@@ -21,6 +21,11 @@ namespace Torderel.Framework.Diagnostics.RealTimeTracing
             this.opCode = opCode;
             this.text = text;
             Trace.WriteLine(string.Format("RTT {0} begin {1}", opCode, text));
+        }
+
+        public void Done()
+        {
+            Trace.WriteLine(string.Format("RTT {0} done {1} ({2} ms)", this.opCode, this.text, this.stopwatch.ElapsedMilliseconds));
         }
 
         public void Dispose()

@@ -1,0 +1,22 @@
+/*
+ * Stand-in for the service bus's productivity: one consultant's client data set of a program
+ * component (client number 0 holds the chancery's own data).
+ */
+namespace Torderel.Framework.ServiceBus.Contracts
+{
+    public class Productivity
+    {
+        public int ConsultantNumber { get; set; }
+
+        public int ClientNumber { get; set; }
+
+        public string CompId { get; set; }
+
+        public string ProgramNumber { get; set; }
+
+        public override string ToString()
+        {
+            return CompId + "/" + ProgramNumber + " " + ConsultantNumber + "/" + ClientNumber;
+        }
+    }
+}
