@@ -14,9 +14,6 @@ namespace Torderel.Pws.Lug.Bazi
         [XmlAttribute]
         public string LogicalName { get; set; }
 
-        /// <summary>
-        /// Null when the metadata lists no entities.
-        /// </summary>
         [XmlArrayItem("Entity")]
         public List<DatabaseEntityDescription> Entities { get; set; }
     }

@@ -20,7 +20,7 @@ namespace System.Data.SqlClient
             var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
             object value;
             this.fileName = builder.TryGetValue("AttachDbFilename", out value) ? Convert.ToString(value) : string.Empty;
-            this.Inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = this.fileName, Mode = SqliteOpenMode.ReadWrite }.ToString());
+            this.Inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = this.fileName, Mode = SqliteOpenMode.ReadWrite, Pooling = false }.ToString());
         }
 
         public string Database

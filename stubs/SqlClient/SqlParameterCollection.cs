@@ -16,11 +16,6 @@ namespace System.Data.SqlClient
         {
         }
 
-        public int Count
-        {
-            get { return this.parameters.Count; }
-        }
-
         public SqlParameter this[string parameterName]
         {
             get { return this.parameters.First(p => string.Equals(p.ParameterName, parameterName, StringComparison.OrdinalIgnoreCase)); }

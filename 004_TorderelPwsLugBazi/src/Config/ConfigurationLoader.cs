@@ -189,7 +189,7 @@ namespace Torderel.Pws.Lug.Bazi.Config
             exportSelectors = selectors;
             exportSelectorsMap = selectorsMap;
 
-            var selectorElements = exportConfigElement?.Element("selectors".ToXName()).Elements("selector".ToXName());
+            var selectorElements = exportConfigElement?.Element("selectors".ToXName())?.Elements("selector".ToXName());
             if (selectorElements != null)
             {
                 foreach (var item in ReadAsExportSelectors(selectorElements))

@@ -227,7 +227,7 @@ namespace Torderel.Pws.Lug.Bazi.Data
 
             if (!this.Connections.TryGetOnce(targetConnectionString, out targetConnection))
             {
-                throw new InvalidOperationException("Unable to retrieve a sql server target connection. Please check if the source database file name is correct.");
+                throw new InvalidOperationException("Unable to retrieve a sql server target connection. Please check if the target database file name is correct.");
             }
         }
         #endregion //Privates.Implementations.GetConnections(StreamDatabaseParameters, out SqlConnection, out SqlConnection).Body

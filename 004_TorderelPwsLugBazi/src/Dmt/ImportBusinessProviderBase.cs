@@ -372,7 +372,7 @@ namespace Torderel.Pws.Lug.Bazi.Dmt
                 }
 
                 ImportDelegate importDelegate;
-                if (!ImportsByContentTypes.TryGetValue(packageMetadata.PackageContentType.ToLowerInvariant(), out importDelegate))
+                if (!ImportsByContentTypes.TryGetValue((packageMetadata.PackageContentType ?? string.Empty).ToLowerInvariant(), out importDelegate))
                 {
                     OnInvalidPackageContentType(productivity, content, packageMetadata);
                     return;
