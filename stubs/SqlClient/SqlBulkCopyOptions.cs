@@ -7,7 +7,6 @@ namespace System.Data.SqlClient
     [Flags]
     public enum SqlBulkCopyOptions
     {
-        Default = 0,
         TableLock = 4,
     }
 }

@@ -20,9 +20,9 @@ namespace System.Data.SqlClient
             Parameters = new SqlParameterCollection();
         }
 
-        public string CommandText { get; set; }
+        public string CommandText { get; }
 
-        public SqlConnection Connection { get; set; }
+        public SqlConnection Connection { get; }
 
         public SqlParameterCollection Parameters { get; }
 
@@ -30,7 +30,7 @@ namespace System.Data.SqlClient
         {
             if (Connection == null)
             {
-                throw new InvalidOperationException("ExecuteReader: Connection property has not been initialized.");
+                throw new InvalidOperationException("ExecuteReader: the command has no connection.");
             }
 
             var command = Connection.Inner.CreateCommand();

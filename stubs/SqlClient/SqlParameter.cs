@@ -13,6 +13,6 @@ namespace System.Data.SqlClient
 
         public string ParameterName { get; }
 
-        public object Value { get; set; }
+        public object Value { get; }
     }
 }
