@@ -11,10 +11,10 @@ using System.Reflection;
 
 namespace Torderel.Framework
 {
-    internal static class ApplicationTypes
+    public static class ApplicationTypes
     {
         /// <summary>The one concrete class that matches; throws KeyNotFoundException when none does, InvalidOperationException when several do.</summary>
-        internal static Type FindSingle(Func<Type, bool> match, string description)
+        public static Type FindSingle(Func<Type, bool> match, string description)
         {
             LoadApplicationFolder();
             var found = AppDomain.CurrentDomain.GetAssemblies()

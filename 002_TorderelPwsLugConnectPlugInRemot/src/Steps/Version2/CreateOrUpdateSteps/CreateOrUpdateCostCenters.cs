@@ -1,0 +1,18 @@
+/*
+ * Creates the cost center that the route names, or updates it where it exists, through the plug-in's
+ * GenericWriteAllowCreate.
+ */
+namespace Torderel.Pws.Lug.ConnectPlugIn.RemoteConnector.Steps.Version2.CreateOrUpdateSteps
+{
+    using System;
+    using Torderel.Framework.ServiceBus.Crosscut.RemoteStepExecution.Attributes;
+
+    [BusinessSubject("Torderel.Pws.Lug.ConnectPlugIn.RemoteConnector.Steps.Version2.CreateOrUpdateSteps.CreateOrUpdateCostCenters"), CLSCompliant(false)]
+    public sealed class CreateOrUpdateCostCenters : RemoteBusinessSubjectStep
+    {
+        public CreateOrUpdateCostCenters()
+            : base("Torderel.Pws.Lug.ConnectPlugIn.Business.BusinessSubjects.GenericWriteAllowCreate")
+        {
+        }
+    }
+}
