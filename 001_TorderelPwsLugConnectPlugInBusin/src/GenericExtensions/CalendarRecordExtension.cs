@@ -106,8 +106,8 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 			{
 				var restResourceElement = requestContext.BusinessObjectHierarchy.GetRestResourceElement();
 
-				requestContext.CielMainService.GetAttribute(restResourceElement.PersAggHandle, "Tag", out var accountingDay);
-				requestContext.CielMainService.GetAttribute(restResourceElement.PersAggHandle, "Zuordnungsmonat", out var monthOfEmergenceString);
+				requestContext.CielMainService.GetAttribute(restResourceElement.PersAggHandle, "Tag", out string accountingDay);
+				requestContext.CielMainService.GetAttribute(restResourceElement.PersAggHandle, "Zuordnungsmonat", out string monthOfEmergenceString);
 
 				if (!DataProviderBase.ConvertLugOflStringToMonthOfEmergence(monthOfEmergenceString, out var monthOfEmergenceCielRaw))
 				{
@@ -133,7 +133,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 			{
 				var calendarElement = requestContext.BusinessObjectHierarchy.GetElementByType(BusinessObjectType);
 
-				requestContext.CielMainService.GetAttribute(calendarElement.PersAggHandle, "IstAbgerechnet", out var exported);
+				requestContext.CielMainService.GetAttribute(calendarElement.PersAggHandle, "IstAbgerechnet", out string exported);
 				if (string.Equals(exported, "N"))
 				{
 					return null;
@@ -143,7 +143,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 			{
 				var calendarElement = requestContext.BusinessObjectHierarchy.GetElementByType(BusinessObjectType);
 
-				requestContext.CielMainService.GetAttribute(calendarElement.PersAggHandle, "Tag", out var accountingDay);
+				requestContext.CielMainService.GetAttribute(calendarElement.PersAggHandle, "Tag", out string accountingDay);
 
 				if (!DataProviderBase.ConvertApiStringToMonthOfEmergence((string) value, out var monthOfEmergenceRaw))
 				{
