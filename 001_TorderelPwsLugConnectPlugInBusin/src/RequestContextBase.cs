@@ -7,7 +7,6 @@
 using System.Collections.Generic;
 using Torderel.Connect.Contracts;
 using Torderel.Framework;
-using Torderel.Framework.MicroKernel;
 using Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts;
 using Torderel.Pws.Lug.Wrap.CIEL;

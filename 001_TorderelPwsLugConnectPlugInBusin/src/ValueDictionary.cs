@@ -26,10 +26,14 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             reverseFieldIdLookup.Add(key, fieldName);
         }
 
+        public void Add(FieldIdentifier key, object value, string fieldName) => Add((int)key, value, fieldName);
+
         public bool TryGetValue(int key, out object value)
         {
             return valueDictionary.TryGetValue(key, out value);
         }
+
+        public bool TryGetValue(uint key, out object value) => TryGetValue((int)key, out value);
 
         public string GetFieldName(int key)
         {
@@ -66,6 +70,8 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             reverseFieldIdLookup.Remove(key);
             return valueDictionary.Remove(key);
         }
+
+        public bool RemoveElement(uint key) => RemoveElement((int)key);
 
         IEnumerator IEnumerable.GetEnumerator()
         {

@@ -16,11 +16,9 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
     using Torderel.Connect.Contracts;
     using Torderel.Connect.Contracts.ServiceBus.Crosscut;
     using Torderel.Connect.Contracts.ServiceBus.Crosscut.Operations;
-    using Torderel.Framework.ServiceBus.BusinessItemCollections.SingularBusinessItems;
     using Torderel.Pws.Basis.IamHelper;
     using Torderel.Pws.Lug.ConnectPlugIn.Contracts;
     using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business;
-    using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business.Cims;
     using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Exceptions;
     using Torderel.Pws.Lug.Wrap.CIEL;
     using Torderel.Pws.Lug.Wrap.OM;

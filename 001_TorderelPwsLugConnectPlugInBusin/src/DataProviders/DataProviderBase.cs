@@ -23,7 +23,6 @@ using Torderel.Framework.ServiceBus;
 using Torderel.Framework.ServiceBus.Crosscut.RemoteStepExecution;
 using Torderel.Pws.Basis.IamHelper;
 using Torderel.Pws.Lug.Cnet;
-using Torderel.Pws.Lug.ConnectPlugIn.Business.ExtensionPoints;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Attributes;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business;

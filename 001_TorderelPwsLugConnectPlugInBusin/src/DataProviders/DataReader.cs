@@ -12,7 +12,6 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
     using Torderel.Connect.Contracts.Parameters;
     using Torderel.Connect.Contracts.ServiceBus.Crosscut;
     using Torderel.Connect.Contracts.ServiceBus.Crosscut.Operations;
-    using Torderel.Framework.ServiceBus.BusinessItemCollections.GenericCollections;
     using Torderel.Pws.Basis.IamHelper;
     using Torderel.Pws.Lug.ConnectPlugIn.Contracts;
     using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Exceptions;

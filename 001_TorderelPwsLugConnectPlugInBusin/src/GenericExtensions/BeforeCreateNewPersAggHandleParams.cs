@@ -3,10 +3,7 @@
  * parent handle and the Attriplex string, all as public, writable fields.
  */
 using Torderel.Connect.Contracts.ServiceBus;
-using Torderel.Connect.Contracts.ServiceBus.RemoteStepExecution;
-using Torderel.Framework.MicroKernel;
 using Torderel.Framework.ServiceBus;
-using Torderel.Framework.ServiceBus.DataProvider;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business;
 using Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders;

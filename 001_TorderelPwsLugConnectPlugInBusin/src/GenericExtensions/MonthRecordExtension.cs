@@ -11,8 +11,6 @@ using System;
 using System.Linq;
 using Torderel.Connect.Contracts;
 using Torderel.Connect.Contracts.Parameters;
-using Torderel.Connect.Contracts.ServiceBus.Messages;
-using Torderel.Connect.Contracts.ServiceBus.RemoteStepExecution;
 using Torderel.Framework.ServiceBus;
 using Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts;

@@ -8,9 +8,7 @@
 using System;
 using Torderel.Connect.Contracts;
 using Torderel.Connect.Contracts.ServiceBus.Crosscut;
-using Torderel.Connect.Contracts.ServiceBus.RemoteStepExecution;
 using Torderel.Framework.ServiceBus;
-using Torderel.Pws.Lug.Cnet.Contracts.Result;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Exceptions;

@@ -6,7 +6,6 @@
  */
 using System;
 using Torderel.Connect.Contracts.ServiceBus.Crosscut;
-using Torderel.Connect.Contracts.ServiceBus.RemoteStepExecution;
 using Torderel.Framework.ServiceBus;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business;
 

@@ -5,7 +5,6 @@
  */
 using Torderel.Connect.Contracts;
 using Torderel.Connect.Contracts.ServiceBus.Crosscut;
-using Torderel.Connect.Contracts.ServiceBus.RemoteStepExecution;
 using Torderel.Framework.ServiceBus;
 using Torderel.Pws.Lug.ConnectPlugIn.Contracts.Business;
 
