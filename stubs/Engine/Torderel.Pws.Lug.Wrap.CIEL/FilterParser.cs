@@ -43,28 +43,18 @@ namespace Torderel.Pws.Lug.Wrap.CIEL
             return result;
         }
 
-        private Func<Instance, bool> Or()
-        {
-            var left = And();
-            while (IsWord("oder"))
-            {
-                Read();
-                var a = left;
-                var b = And();
-                left = i => a(i) || b(i);
-            }
-            return left;
-        }
+        private Func<Instance, bool> Or() => Joined("oder", And, (a, b) => i => a(i) || b(i));
 
-        private Func<Instance, bool> And()
+        private Func<Instance, bool> And() => Joined("und", Primary, (a, b) => i => a(i) && b(i));
+
+        private Func<Instance, bool> Joined(string keyword, Func<Func<Instance, bool>> operand,
+            Func<Func<Instance, bool>, Func<Instance, bool>, Func<Instance, bool>> join)
         {
-            var left = Primary();
-            while (IsWord("und"))
+            var left = operand();
+            while (IsWord(keyword))
             {
                 Read();
-                var a = left;
-                var b = Primary();
-                left = i => a(i) && b(i);
+                left = join(left, operand());
             }
             return left;
         }
