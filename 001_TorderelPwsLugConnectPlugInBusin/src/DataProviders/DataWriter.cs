@@ -280,7 +280,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
             // as many properties as the context object's type has writeable properties. For
             // example, 3 requested properties against 5 writeable ones throws. Only the counts are
             // compared, not the names.
-            if (parameter.RequestMode != RequestMode.Update)
+            if (parameter.RequestMode != RequestMode.Put)
             {
                 return;
             }

@@ -1,6 +1,5 @@
 /*
- * Stand-in for the Connect service bus: the HTTP method of a request. Update names the full update
- * that PUT makes.
+ * Stand-in for the Connect service bus: the HTTP method of a request.
  */
 namespace Torderel.Connect.Contracts.Parameters
 {
@@ -11,6 +10,5 @@ namespace Torderel.Connect.Contracts.Parameters
         Put,
         Patch,
         Delete,
-        Update = Put,
     }
 }
