@@ -39,5 +39,21 @@ namespace ConnectPlugIn.Tests
             Assert.Equal(new[] { id, id }, new[] { written.Id, read.Id });
             Assert.Equal("Vertrieb Nord", read is CostCenter ? ((CostCenter)read).Name : ((CostUnit)read).Name);
         }
+
+        [Fact]
+        public void TheRoutesClientDecidesWhoseEmployeesAreRead()
+        {
+            Fails(Run("GET", "/hr/v2/clients/" + Client2 + "/accountable-employees/00003?reference-date=2026-12-01"), "was not found");
+        }
+
+        [Theory]
+        [InlineData("GET", "/hr/v2/clients/6f1c2a40-5b7e-4c3d-9a8e-1d2b3c4d5e09/accountable-employees", null, "knows no productivity")]
+        [InlineData("GET", "/hr/v2/clients/1/accountable-employees", null, "is not a GUID")]
+        [InlineData("GET", "/hr/v2/clients/" + Client1 + "/accountable-employees/00099?reference-date=2026-12-01", null, "00099 was not found")]
+        [InlineData("PUT", "/hr/v2/clients/" + Client1 + "/cost-centers/300?reference-date=2026-12-01", "{}", "not complete")]
+        public void ErrorsEndInProcessMessages(string method, string route, string body, string text)
+        {
+            Fails(Run(method, route, body), text);
+        }
     }
 }

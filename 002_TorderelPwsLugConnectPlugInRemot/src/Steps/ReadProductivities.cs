@@ -23,12 +23,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.RemoteConnector.Steps
         public override void Execute()
         {
             IEnumerable<BusinessObject> found = null;
-            if (!Repository.TryGetContent(typeof(Productivity), ref found))
-            {
-                StepMessages.Stop(this, "No productivity was resolved for the request.");
-                return;
-            }
-
+            Repository.TryGetContent(typeof(Productivity), ref found);
             var productivities = found.Cast<Productivity>().ToList();
             var operation = Repository.GetSingularContent<TorderelConnectOperation>();
             Repository.Store(new DataPathList
