@@ -314,7 +314,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                              (requestContext.RequestMode & RequestModes.Delete) == 0)
                     {
                         result = ReselectHist(requestContext, newPersAggHandle);
-                        if (!ReferenceDateEqualsHistDate(requestContext, newPersAggHandle))
+                        if (result == CIELDefines.WRAP_CIEL_OK && !ReferenceDateEqualsHistDate(requestContext, newPersAggHandle))
                         {
                             result = AddNewHistEntry(requestContext, newPersAggHandle);
                             if (result != CIELDefines.WRAP_CIEL_OK)

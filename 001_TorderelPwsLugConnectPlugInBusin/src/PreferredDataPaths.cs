@@ -62,7 +62,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
 
             // Gathers the distinct clients across all offered paths, which must come to exactly
             // one.
-            var clients = dataPathList.DataPaths.SelectMany((dp) => dp.Clients).Distinct().ToArray();
+            var clients = dataPathList.DataPaths.SelectMany((dp) => dp.Clients).GroupBy((c) => c.Id, StringComparer.OrdinalIgnoreCase).Select((g) => g.First()).ToArray();
 
             if (clients.Length == 0)
             {

@@ -84,6 +84,16 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                     dtString.Assign(stringValue);
                 }
             }
+            else if (Wahrheit.IsOfType(result))
+            {
+                // A Boolean becomes the character 'J' or 'N' for Wahrheit, and 1 or 0 for
+                // Schalter, so true gives 'J' here.
+                Wahrheit.Upcast(result).Assign((sbyte)(((bool)value) ? 'J' : 'N'));
+            }
+            else if (Schalter.IsOfType(result))
+            {
+                Schalter.Upcast(result).Assign((sbyte)(((bool)value) ? 1 : 0));
+            }
             else if (OMEnumeration.IsOfType(result))
             {
                 result.SetFromOFL((string)value, false, TLOutputFormat.CreateInstance(TLOutputFormat.EOutputFormatType.INTERNAL));
@@ -101,16 +111,6 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                 {
                     dtShort.Assign((short)value);
                 }
-            }
-            else if (Wahrheit.IsOfType(result))
-            {
-                // A Boolean becomes the character 'J' or 'N' for Wahrheit, and 1 or 0 for
-                // Schalter, so true gives 'J' here.
-                Wahrheit.Upcast(result).Assign((sbyte)(((bool)value) ? 'J' : 'N'));
-            }
-            else if (Schalter.IsOfType(result))
-            {
-                Schalter.Upcast(result).Assign((sbyte)(((bool)value) ? 1 : 0));
             }
             else if (DTChar.IsOfType(result))
             {

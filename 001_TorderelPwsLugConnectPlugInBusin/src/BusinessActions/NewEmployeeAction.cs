@@ -129,7 +129,9 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.BusinessActions
             CDLCIEL_HandleAggHandle newEmployeeHandle = CDLCIEL_HandleAggHandle.CreateInstance();
             const ushort persAggKnz = 550; //Create instance of a new employee (see documentation on CIEL.dll functions)
             //sort only by key, to not display all employees
-            if (requestContext.CielMainService.CreateNewPersAgg(persAggKnz, null, clientHandle, "Arbeitnehmer", null, newEmployeeHandle, CIELDefines.WRAP_CIEL_DEFAULT_SORT_KEY) != CIELDefines.WRAP_CIEL_OK)
+            //EOF: the client has no employees yet, and the handle stays bound for the new one
+            int result = requestContext.CielMainService.CreateNewPersAgg(persAggKnz, null, clientHandle, "Arbeitnehmer", null, newEmployeeHandle, CIELDefines.WRAP_CIEL_DEFAULT_SORT_KEY);
+            if (result != CIELDefines.WRAP_CIEL_OK && result != CIELDefines.WRAP_CIEL_EOF)
             {
                 throw new ConceptualException(GeneralConstants.Messages.CannotCreateObject("Employee"));				
             }

@@ -839,6 +839,19 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
             {
                 return DTString.Upcast(dataType).Value();
             }
+            if (Wahrheit.IsOfType(dataType)) // Order is important! (Wahrheit is also a OMEnumeration)
+            {
+                // Only 'J' or 'j' yields true; any other character yields false.
+                var value = Wahrheit.Upcast(dataType).Value();
+                return value == 'J' || value == 'j';
+            }
+            if (Schalter.IsOfType(dataType)) // Order is important! (Schalter is also a OMEnumeration)
+            {
+                var value = Schalter.Upcast(dataType).Value();
+                // 'X', 'x' or the character with code 1 yield true; any other character yields
+                // false.
+                return value == 'X' || value == 'x' || value == '\x01';
+            }
             // Enumerations are returned as their SCREEN OFL text, which GetApiValueByFieldId later
             // maps for enum attributes.
             if (OMEnumeration.IsOfType(dataType))
@@ -854,19 +867,6 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
             if (DTShort.IsOfType(dataType))
             {
                 return DTShort.Upcast(dataType).Value();
-            }
-            if (Wahrheit.IsOfType(dataType)) // Order is important! (Wahrheit is also a OMEnumeration)
-            {
-                // Only 'J' or 'j' yields true; any other character yields false.
-                var value = Wahrheit.Upcast(dataType).Value();
-                return value == 'J' || value == 'j';
-            }
-            if (Schalter.IsOfType(dataType)) // Order is important! (Schalter is also a OMEnumeration)
-            {
-                var value = Schalter.Upcast(dataType).Value();
-                // 'X', 'x' or the character with code 1 yield true; any other character yields
-                // false.
-                return value == 'X' || value == 'x' || value == '\x01';
             }
             if (DTChar.IsOfType(dataType))
             {

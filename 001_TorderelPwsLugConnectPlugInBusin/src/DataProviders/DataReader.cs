@@ -39,7 +39,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
             RequestModes requestMode = GetRequestMode(this.BusinessSubject.Repository.GetSingularContent<Parameter>().RequestMode);
             // Nullable: a missing custom date parameter gives null, and the RequestContext is
             // created without a reference date.
-            Date? referenceDate = this.GetDateFromCustomParameter();
+            Date? referenceDate = this.BusinessSubject.Repository.GetSingularContent<Parameter>().CustomParameters.ContainsKey("reference-date") ? this.GetDateFromCustomParameter() : (Date?)null;
 
             this.RequestContext = new RequestContext(
                                       StimMetadata,

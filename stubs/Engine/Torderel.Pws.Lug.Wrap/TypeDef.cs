@@ -97,7 +97,8 @@ namespace Torderel.Pws.Lug.Wrap
                     var x = text.ToUpperInvariant();
                     return Set(x == "X" || x == " ", x, out canonical);
                 case Kind.ObjectId:
-                    return Set(text.Length >= 13 && text.All(char.IsDigit), text, out canonical);
+                    // Also the counter alone: the id by which the API names an object (business-root 4.1, ValidateField).
+                    return Set(text.All(char.IsDigit), text, out canonical);
                 case Kind.SvNumber:
                     return Set(true, text.ToUpperInvariant(), out canonical);
                 default:
