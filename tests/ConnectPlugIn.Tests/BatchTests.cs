@@ -17,23 +17,17 @@ namespace ConnectPlugIn.Tests
             + "{\"PersonnelNumber\":\"00001\",\"DateOfEmergence\":\"2026-06-05\",\"ReasonForAbsenceId\":\"K\",\"Hours\":6,\"Days\":1}]}";
 
         [Fact]
-        public void Version1WritesAMonthRecordsBatchAndReturnsTheRecordsWritten()
+        public void Version1ReturnsTheRecordsWrittenAndNumbersTheMessagesOfAFailedElement()
         {
             var body = "{\"BatchList\":[{\"PersonnelNumber\":\"00003\",\"MonthOfEmergence\":\"2026-06\",\"SalaryTypeId\":200,\"Value\":4.5},"
+                + "{\"PersonnelNumber\":\"00099\",\"MonthOfEmergence\":\"2026-06\",\"SalaryTypeId\":200,\"Value\":1},"
                 + "{\"PersonnelNumber\":\"00001\",\"MonthOfEmergence\":\"2026-06\",\"SalaryTypeId\":201,\"Value\":2}]}";
-            var batch = (MonthRecordsBatch)Ok(Run("POST", Route("/month-records-list", version: "v1"), body, "GenericBatchWrite")).Objects.Single();
+            var result = Ok(Run("POST", Route("/month-records-list", version: "v1"), body, "GenericBatchWrite"));
+            var batch = (MonthRecordsBatch)result.Objects.Single();
 
             Assert.Equal("1", batch.Id);
             Assert.Equal(new[] { "00001", "00003" }, batch.BatchList.Select(record => record.PersonnelNumber));
             Assert.Equal(4.5, Read<MonthRecord>("/month-records/" + batch.BatchList[1].Id).Single().Value);
-        }
-
-        [Fact]
-        public void Version1NumbersTheMessagesOfAFailedElement()
-        {
-            var result = Ok(Run("POST", Route("/calendar-records-list", version: "v1"), CalendarRecords, "GenericBatchWrite"));
-
-            Assert.Equal(2, ((CalendarRecordsBatch)result.Objects.Single()).BatchList.Length);
             Assert.Contains(result.Messages, message => message.Description == "[#2] Employee 00099 was not found.");
         }
 
