@@ -128,17 +128,17 @@ namespace ConnectHost
         private static ServiceBusObject BuildContext(string api, string version, string[] path, IRepository repository)
         {
             ServiceBusObject context = null;
+            var types = path.Select(segment => ResourceType(api, version, segment)).ToArray();
             for (int i = 0; i < path.Length; i++)
             {
-                var type = ResourceType(api, version, path[i]);
-                if (type == null)
+                if (types[i] == null)
                 {
                     throw new KeyNotFoundException("No resource " + path[i] + " was found in /" + api + "/" + version + ".");
                 }
 
-                var element = (ServiceBusObject)Activator.CreateInstance(type);
+                var element = (ServiceBusObject)Activator.CreateInstance(types[i]);
                 element.Parent = context;
-                if (i + 1 < path.Length && ResourceType(api, version, path[i + 1]) == null)
+                if (i + 1 < path.Length && types[i + 1] == null)
                 {
                     element.Id = Uri.UnescapeDataString(path[++i]);
                 }
