@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using Torderel.Framework.WorkItemModel;
+using Torderel.Pws.Basis.Dbm.Interface.DataSvc.ShuttleFileContent;
 using Torderel.Pws.Lug.Bazi;
+using Torderel.Pws.Lug.Bazi.Data;
 using Torderel.Pws.Lug.Bazi.Dmt;
 using Xunit;
 
@@ -57,6 +60,24 @@ namespace Bazi.Tests
                 Assert.Empty(parameters.Messages);
                 Assert.Equal("0001 GEHALT\n0002 URLAUB", File.ReadAllText(scratch.Path("LOHN.asc")));
                 Assert.Contains("0 von 1 Paketen eingespielt - LOHN (Berater 4711, Mandant 1): 2 Zeilen", progress);
+            }
+        }
+
+        [Fact]
+        public void WithoutMetadataTheOlderRoutineImportsTheCsv()
+        {
+            using (var scratch = new Scratch())
+            {
+                var data = scratch.File("k415.csv", "1;01234567;14.60;AOK\n");
+                scratch.Database("target.db");
+                scratch.Database("target.torderel.db", "create table k415 " + Kassen);
+                using (var connection = new SqlConnection("AttachDbFilename=" + scratch.Path("target.db")))
+                {
+                    connection.Open();
+                    ImportCsvBusinessProviderImplementation.GetImplementation(null)(null, null, null, connection, "torderel", "k415", DatabaseUtilities.GenerateDatabaseEntityName("torderel", "k415"), new DataStreamContent("Kassen", 0, null, data));
+                }
+
+                Assert.Equal(new[] { "1|01234567|14.6|AOK" }, scratch.Rows("target.torderel.db", "select * from k415"));
             }
         }
 

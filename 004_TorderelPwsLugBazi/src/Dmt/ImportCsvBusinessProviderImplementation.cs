@@ -83,7 +83,7 @@ namespace Torderel.Pws.Lug.Bazi.Dmt
                 {
                     // Metadata older than 2.0 only produces a trace note here; the reader is
                     // created the same way for every version.
-                    if (!Extensions.IsVersionGreaterThanOrEquals(packageMetadata.MetadataVersion, "2.0") &&
+                    if (!Extensions.IsVersionGreaterThanOrEquals(packageMetadata?.MetadataVersion, "2.0") &&
                         Tracer.ShouldTrace(Torderel.Framework.Diagnostics.Level.Verbose, TraceTopic))
                     {
                         Tracer.Verbose(TraceTopic, "Using NO headline for import");
