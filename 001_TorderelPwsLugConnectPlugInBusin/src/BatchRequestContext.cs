@@ -39,7 +39,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
         /// Gets or sets the index of the current batch element.
         /// </summary>
         /// <value>The index of the current batch element; -1 if unknown.</value>
-        public int BatchObjectIndex { get; set; }
+        public int BatchObjectIndex { get; set; } = -1;
 
         /// <summary>
         /// Gets or sets the size of the batch list.

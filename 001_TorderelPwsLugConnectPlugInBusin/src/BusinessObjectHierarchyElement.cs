@@ -314,7 +314,10 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                              (requestContext.RequestMode & RequestModes.Delete) == 0)
                     {
                         result = ReselectHist(requestContext, newPersAggHandle);
-                        if (result == CIELDefines.WRAP_CIEL_OK && !ReferenceDateEqualsHistDate(requestContext, newPersAggHandle))
+                        // A read stays on the entry valid at the reference date; only a write adds
+                        // an entry dated with the reference month.
+                        if (result == CIELDefines.WRAP_CIEL_OK && (requestContext.RequestMode & RequestModes.Read) == 0 &&
+                            !ReferenceDateEqualsHistDate(requestContext, newPersAggHandle))
                         {
                             result = AddNewHistEntry(requestContext, newPersAggHandle);
                             if (result != CIELDefines.WRAP_CIEL_OK)
@@ -435,6 +438,8 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             // ReSharper disable once CSharpWarnings::CS0618
             var histPersAggIndexOm = OMKeyId.CreateInstance((ushort)MetaPersAgg.ClassId, (byte)HistPersAggSortIndex);
             var result = requestContext.CielMainService.SelectHistFilterMulti(handle, updateInfo, null, histPersAggIndexOm);
+            updateInfo.Dispose();
+            histPersAggIndexOm.Dispose();
             return result;
         }
 

@@ -212,7 +212,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
 
                 if (WriteableAttribute.IsEnum(objectAttribute))
                 {
-                    objectValue = EnumConversion.ConvToPws(objectValue.ToString(), objectAttribute.AttributeClassId);
+                    objectValue = EnumConversion.ConvToPws(objectValue?.ToString(), objectAttribute.AttributeClassId);
                 }
 
                 // Formatting uses the class id of the matching SrcAttplx2 sub-attribute.
@@ -236,8 +236,8 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             var sel = CDLCIEL_ConnectionUpdateInfo.ESelectionType.CIL_WRAP_CONNECT_SELECT_ALL;
             var chg = false;
 
-            // The listed connection kinds switch to context or single selection, and two of them
-            // also set the change flag.
+            // The listed connection kinds switch to context or single selection, and the three
+            // change kinds also set the change flag.
             switch (stimMetaConnectionAttribute.SpecialConnection)
             {
                 case StimMetaConnectionAttribute.ESpecialConnection.CIL_CTRL_LUG_CONNECT_IDWITHSELECTION:
@@ -249,6 +249,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                     break;
                 case StimMetaConnectionAttribute.ESpecialConnection.CIL_CTRL_LUG_CONNECT_IDWITHSELECTION_CHG:
                     sel = CDLCIEL_ConnectionUpdateInfo.ESelectionType.CIL_WRAP_CONNECT_SELECT_CONTEXT;
+                    chg = true;
                     break;
                 case StimMetaConnectionAttribute.ESpecialConnection.CIL_CTRL_LUG_CONNECT_SETSELECTION:
                     sel = CDLCIEL_ConnectionUpdateInfo.ESelectionType.CIL_WRAP_CONNECT_SELECT_SINGLE;

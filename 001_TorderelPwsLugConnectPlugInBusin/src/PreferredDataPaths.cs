@@ -165,13 +165,20 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                 return false;
             }
 
+            // The other map is copied under its own lock, so that it is not read while it changes.
+            IDictionary<string, string> otherDataPathsPerClient;
+            lock (preferredDataPaths)
+            {
+                otherDataPathsPerClient = new Dictionary<string, string>(preferredDataPaths.preferredDataPathsPerClient);
+            }
+
             lock (this)
             {
                 // check for every element, if the dictionaries are identical.
                 // Since the dictionaries are mapping client IDs (from infrastructure) to ANSI Paths (from resources) with the same
                 // number of entries, it is enough to check if every element in this one is also in the other one.
-                return preferredDataPathsPerClient.Count == preferredDataPaths.preferredDataPathsPerClient.Count &&
-                        !preferredDataPathsPerClient.Except(preferredDataPaths.preferredDataPathsPerClient).Any();
+                return preferredDataPathsPerClient.Count == otherDataPathsPerClient.Count &&
+                        !preferredDataPathsPerClient.Except(otherDataPathsPerClient).Any();
             }
         }
     }

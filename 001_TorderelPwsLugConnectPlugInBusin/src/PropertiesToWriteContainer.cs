@@ -1,8 +1,7 @@
 /*
  * Supplies the names of the properties to write. The list is loaded lazily from the repository's
  * Parameter content on first read of PropertiesToWrite. SetPropertiesToWrite replaces it with the
- * writable public properties of a given object. Because the collection is created only in that
- * getter, the getter must have run before SetPropertiesToWrite is called.
+ * writable public properties of a given object.
  */
 using System;
 using System.Collections.Generic;
@@ -62,7 +61,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                 return;
             }
 
-            propertiesToWrite.Clear();
+            propertiesToWrite = new Collection<string>();
 
             // Id and Parent are always left out; LugFieldInfoProvider decides whether each
             // remaining property is writable.

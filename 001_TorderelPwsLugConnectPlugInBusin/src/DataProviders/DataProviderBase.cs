@@ -296,7 +296,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
 
                 if (logMessage != null)
                 {
-                    this.BusinessSubject.TorderelConnectOperationResult.ProcessMessages.Add(processMessage);
+                    this.BusinessSubject.TorderelConnectOperationResult.ProcessMessages.Add(logMessage);
                     // Only an extension that returns an Error message makes this path stop the
                     // request.
                     if (logMessage.Severity == Severity.Error)

@@ -72,57 +72,60 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
             // Request date from client entity
             var clientElement = requestContext.BusinessObjectHierarchy.GetElementByType(typeof(Client));
             string str;
-            var clientRequestDate = Abrechnungsdatum.CreateInstance();
-            if (clientElement == null)
+            // The accounting-date wrapper is released on every way out, returns and throws included.
+            using (var clientRequestDate = Abrechnungsdatum.CreateInstance())
             {
-                throw new TechnicalException(GeneralConstants.Messages.HierarchyElementNotFound(typeof(Client)));
-            }
+                if (clientElement == null)
+                {
+                    throw new TechnicalException(GeneralConstants.Messages.HierarchyElementNotFound(typeof(Client)));
+                }
 
-            // The client's current accounting date is fetched before the optional entry is looked
-            // up, so it is read even when entry 14338 is absent.
-            requestContext.CielMainService.ErmittleAktAbrDatum(clientElement.PersAggHandle, clientRequestDate);
+                // The client's current accounting date is fetched before the optional entry is looked
+                // up, so it is read even when entry 14338 is absent.
+                requestContext.CielMainService.ErmittleAktAbrDatum(clientElement.PersAggHandle, clientRequestDate);
 
-            // Without entry 14338 nothing more happens, and the "origin" entry at the end is not
-            // added either.
-            if (!requestContext.ValueDictionary.TryGetValue(14338, out object monthRecordRequestDateAsObject))
-            {
-                return;
-            }
+                // Without entry 14338 nothing more happens, and the "origin" entry at the end is not
+                // added either.
+                if (!requestContext.ValueDictionary.TryGetValue(14338, out object monthRecordRequestDateAsObject))
+                {
+                    return;
+                }
 
-            if (!DataProviderBase.ConvertApiStringToMonthOfEmergence((string)monthRecordRequestDateAsObject, out DateTime monthRecordRequestDate))
-            {
-                throw new ConceptualException(GeneralConstants.Messages.MandatoryFieldIsMissing("MonthOfEmergence"));
-            }
+                if (!DataProviderBase.ConvertApiStringToMonthOfEmergence((string)monthRecordRequestDateAsObject, out DateTime monthRecordRequestDate))
+                {
+                    throw new ConceptualException(GeneralConstants.Messages.MandatoryFieldIsMissing("MonthOfEmergence"));
+                }
 
-            DateTime requestDate;
-            if (clientRequestDate.IsDefined())
-            {
-                // The two dates are compared by month. A result of 1 takes the month from the
-                // request; any other result keeps the client's accounting date.
-                requestDate = DataProviderBase.CompareDatesByMonth(clientRequestDate.Value(), monthRecordRequestDate) == 1 ? monthRecordRequestDate : clientRequestDate.Value();
-            }
-            else
-            {
-                throw new ConceptualException(GeneralConstants.Messages.UnknownExceptionCause("The client does not contain a valid accounting month."));
-            }
+                DateTime requestDate;
+                if (clientRequestDate.IsDefined())
+                {
+                    // The two dates are compared by month. A result of 1 takes the month from the
+                    // request; any other result keeps the client's accounting date.
+                    requestDate = DataProviderBase.CompareDatesByMonth(clientRequestDate.Value(), monthRecordRequestDate) == 1 ? monthRecordRequestDate : clientRequestDate.Value();
+                }
+                else
+                {
+                    throw new ConceptualException(GeneralConstants.Messages.UnknownExceptionCause("The client does not contain a valid accounting month."));
+                }
 
-            // The chosen date is written back into the same accounting-date object, so that it can
-            // be converted with the output date format.
-            clientRequestDate.Assign(requestDate);
+                // The chosen date is written back into the same accounting-date object, so that it can
+                // be converted with the output date format.
+                clientRequestDate.Assign(requestDate);
 
-            // Store request date to month record in connect format
-            clientRequestDate.ConvToOFL(out str, GeneralConstants.DateTimeConverter.OutputFormatDate);
-            var monthRecordElement = requestContext.BusinessObjectHierarchy.GetElementByType(BusinessObjectType);
-            if (monthRecordElement != null)
-            {
-                requestContext.CielMainService.SetAttribute(monthRecordElement.PersAggHandle, "Abr_Datum", str, OMCheckIntensity.CreateInstance(OMCheckIntensity.ECheckIntensity.MINIMAL));
-            }
-            else
-            {
-                throw new TechnicalException(GeneralConstants.Messages.HierarchyElementNotFound(BusinessObjectType));
-            }
+                // Store request date to month record in connect format
+                clientRequestDate.ConvToOFL(out str, GeneralConstants.DateTimeConverter.OutputFormatDate);
+                var monthRecordElement = requestContext.BusinessObjectHierarchy.GetElementByType(BusinessObjectType);
+                if (monthRecordElement != null)
+                {
+                    requestContext.CielMainService.SetAttribute(monthRecordElement.PersAggHandle, "Abr_Datum", str, OMCheckIntensity.CreateInstance(OMCheckIntensity.ECheckIntensity.MINIMAL));
+                }
+                else
+                {
+                    throw new TechnicalException(GeneralConstants.Messages.HierarchyElementNotFound(BusinessObjectType));
+                }
 
-            requestContext.ValueDictionary.Add(50004, "torderel_connect", "origin");
+                requestContext.ValueDictionary.Add(50004, "torderel_connect", "origin");
+            }
         }
 
         /// <inheritdoc />

@@ -80,7 +80,7 @@ namespace Torderel.Pws.Lug.Wrap.OM
     }
 
     /// <summary>Names the history key of a pers-agg class for a history selection; each class here has one.</summary>
-    public sealed class OMKeyId
+    public sealed class OMKeyId : OMObject
     {
         private OMKeyId(int classId)
         {
