@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using Torderel.Framework.WorkItemModel;
@@ -71,9 +70,9 @@ namespace Bazi.Tests
                 var data = scratch.File("k415.csv", "1;01234567;14.60;AOK\n");
                 scratch.Database("target.db");
                 scratch.Database("target.torderel.db", "create table k415 " + Kassen);
-                using (var connection = new SqlConnection("AttachDbFilename=" + scratch.Path("target.db")))
+                using (var connections = new DatabaseConnectionManager())
                 {
-                    connection.Open();
+                    Assert.True(connections.TryGetOnce(scratch.Path("target.db"), out var connection));
                     ImportCsvBusinessProviderImplementation.GetImplementation(null)(null, null, null, connection, "torderel", "k415", DatabaseUtilities.GenerateDatabaseEntityName("torderel", "k415"), new DataStreamContent("Kassen", 0, null, data));
                 }
 
