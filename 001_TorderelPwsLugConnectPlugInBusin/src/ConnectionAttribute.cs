@@ -169,7 +169,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             var ownerGroup = stimMetaConnectionAttribute.Base.GetOwnerGroup();
 
             var referenceObjectAttribute = stimMetaConnectionAttribute.Base.GetOwnerAttribute();
-            var referenceObjectAttributeSubAttibutes = referenceObjectAttribute?.SubAttributeArray;
+            var referenceObjectAttributeSubAttributes = referenceObjectAttribute?.SubAttributeArray;
 
             // Each special attribute copies a value into DestAttriplex. SrcAttplx1 picks a source
             // attribute and SrcAttplx2 picks one of its sub-attributes.
@@ -178,9 +178,9 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                 StimMetaAttribute objectAttribute = null;
                 // The owner attribute's own sub-attributes are searched first. The owner group is
                 // searched only when they give no match.
-                if (referenceObjectAttributeSubAttibutes != null)
+                if (referenceObjectAttributeSubAttributes != null)
                 {
-                    foreach (var attribute in referenceObjectAttributeSubAttibutes)
+                    foreach (var attribute in referenceObjectAttributeSubAttributes)
                     {
                         if (string.Equals(attribute.Attriplex, stimMetaSpecialAttribute.SrcAttplx1))
                         {

@@ -134,7 +134,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             }
         }
 
-        public void WriteToXmllFile(string fileName)
+        public void WriteToXmlFile(string fileName)
         {
             lock (this)
             {

@@ -58,7 +58,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             resultObjectIndexer = indexer;
         }
 
-        public string GetItOfResultObjectByIndex(int index)
+        public string GetIdOfResultObjectByIndex(int index)
         {
             string result;
 

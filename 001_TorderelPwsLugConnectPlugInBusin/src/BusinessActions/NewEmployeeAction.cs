@@ -107,13 +107,13 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.BusinessActions
 
             // Argument order: personnel number, surname, first name, start date string, first
             // accounting month string.
-            CDLCIEL_Data4NewMA newLuG = CDLCIEL_Data4NewMA.CreateInstance(
+            CDLCIEL_Data4NewMA newEmployeeData = CDLCIEL_Data4NewMA.CreateInstance(
                 newEmployee.PersonnelNumber, newEmployee.Surname,
                 newEmployee.FirstName, commencementOfEmploymentString, accountingMonthString);
 
             // Any status other than WRAP_CIEL_OK is treated as failure. Save is only attempted
             // after NewMitarbeiter has succeeded.
-            if (requestContext.CielMainService.NewMitarbeiter(newEmployeeHandle, newLuG) != CIELDefines.WRAP_CIEL_OK)
+            if (requestContext.CielMainService.NewMitarbeiter(newEmployeeHandle, newEmployeeData) != CIELDefines.WRAP_CIEL_OK)
             {
                 throw new ConceptualException(GeneralConstants.Messages.CannotCreateObject("Employee"));
             }

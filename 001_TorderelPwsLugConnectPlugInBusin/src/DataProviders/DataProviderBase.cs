@@ -657,7 +657,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
             }
             else if (ownerOwnerAttribute != null && ownerOwnerAttribute.AttributeType == StimMetaAttribute.EAttributeType.HIST_GRP_TYP)
             {
-                apiValue = ApiValueforConnectionInHistAttribute(requestContext, fieldId, ownerOwnerAttribute, ownerAttribute, stimAttribute);
+                apiValue = ApiValueForConnectionInHistAttribute(requestContext, fieldId, ownerOwnerAttribute, ownerAttribute, stimAttribute);
             }
             else
             {
@@ -680,7 +680,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
         /// <summary>
         /// Get primitive-type from hist attribute.
         /// </summary>
-        private static object ApiValueforConnectionInHistAttribute(
+        private static object ApiValueForConnectionInHistAttribute(
             RequestContext requestContext,
             int fieldId,
             StimMetaAttribute ownerOwnerAttribute,
@@ -741,12 +741,12 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
         {
             OMDataType wrappedApiDataType;
             
-            string attributPath = stimAttribute.Attriplex;
+            string attributePath = stimAttribute.Attriplex;
             if (ownerAttribute != null)
             {
                 // For example, an attribute named X under owner Y is read by the path "X von Y";
                 // without an owner the name alone is used.
-                attributPath = attributPath + " von " + ownerAttribute.Attriplex;
+                attributePath = attributePath + " von " + ownerAttribute.Attriplex;
             }
 
             string attributeRoot = stimAttribute.AttriplexRoot;
@@ -765,7 +765,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
             var handle = objectHierarchyElement.PersAggHandle;
             // The path string is passed directly, and unlike the history reads no accounting
             // period is given.
-            if (requestContext.CielMainService.GetAttribute(handle, attributPath, out wrappedApiDataType) != CIELDefines.WRAP_CIEL_OK)
+            if (requestContext.CielMainService.GetAttribute(handle, attributePath, out wrappedApiDataType) != CIELDefines.WRAP_CIEL_OK)
             {
                 throw new TechnicalException(GeneralConstants.Messages.InvalidFieldId(
                     requestContext.BusinessObjectHierarchy.GetRestResourceElement().MetaPersAgg.ClassId,
@@ -791,8 +791,8 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
             // with the month and year of the request's reference date.
             var histAttributeInfo = CDLCIEL_AttributeInfo.CreateInstance(ownerAttributeName);
 
-            string attributName = stimAttribute.Attriplex;
-            var attributInfo = CDLCIEL_AttributeInfo.CreateInstance(attributName);
+            string attributeName = stimAttribute.Attriplex;
+            var attributeInfo = CDLCIEL_AttributeInfo.CreateInstance(attributeName);
 
             var accountingDate = Abrechnungsdatum.CreateInstance((ushort)requestContext.ReferenceDate.Month, (ushort)requestContext.ReferenceDate.Year);
 
@@ -805,7 +805,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
                 return null;
             }
 
-            if (requestContext.CielMainService.GetHistAttribute(objectHierarchyElement.PersAggHandle, histAttributeInfo, accountingDate, attributInfo, out wrappedApiDataType) != CIELDefines.WRAP_CIEL_OK)
+            if (requestContext.CielMainService.GetHistAttribute(objectHierarchyElement.PersAggHandle, histAttributeInfo, accountingDate, attributeInfo, out wrappedApiDataType) != CIELDefines.WRAP_CIEL_OK)
             {
                 throw new TechnicalException(GeneralConstants.Messages.InvalidFieldId(
                     requestContext.BusinessObjectHierarchy.GetRestResourceElement().MetaPersAgg.ClassId,

@@ -526,11 +526,11 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
                 }
 
                 var value = propertyInfo.GetValue(newDataTransferObject);
-                var fileInfoAttribute = LugEnvironment.LugFieldInfoProvider.GetLugFieldInfoAttribute(propertyInfo);
+                var fieldInfoAttribute = LugEnvironment.LugFieldInfoProvider.GetLugFieldInfoAttribute(propertyInfo);
 
                 // A property without a field info attribute is rejected with the same read-only
                 // message as one marked ReadOnly.
-                if (fileInfoAttribute != null && !fileInfoAttribute.ReadOnly)
+                if (fieldInfoAttribute != null && !fieldInfoAttribute.ReadOnly)
                 {
                     var classId = this.RequestContext.BusinessObjectHierarchy.GetRestResourceElement().MetaPersAgg.ClassId;
                     // When the extension reports the value as an enum-like client setting for this
@@ -538,14 +538,14 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
                     // value.
                     if (!this.RequestContext.ExtensionsFacade.IsEnumLikeClientSetting(
                         classId,
-                        fileInfoAttribute.GetFieldIdForRequestMode(this.RequestContext.RequestMode),
+                        fieldInfoAttribute.GetFieldIdForRequestMode(this.RequestContext.RequestMode),
                         value))
                     {
-                        result.Add(fileInfoAttribute.GetFieldIdForRequestMode(this.RequestContext.RequestMode), value, property);
+                        result.Add(fieldInfoAttribute.GetFieldIdForRequestMode(this.RequestContext.RequestMode), value, property);
                     }
                     else
                     {
-                        result.Add(fileInfoAttribute.GetFieldIdForRequestMode(this.RequestContext.RequestMode), "wie_mandanteneinstellung", property);
+                        result.Add(fieldInfoAttribute.GetFieldIdForRequestMode(this.RequestContext.RequestMode), "wie_mandanteneinstellung", property);
                     }
                 }
                 else

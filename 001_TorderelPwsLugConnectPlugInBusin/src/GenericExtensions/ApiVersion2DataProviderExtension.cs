@@ -64,7 +64,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
             for (var index = 0; index < batchRequestContext.BatchListSize; index++)
             {
                 // ReSharper disable once AssignNullToNotNullAttribute
-                var id = requestContext.ResultList.GetItOfResultObjectByIndex(index) ?? string.Empty;
+                var id = requestContext.ResultList.GetIdOfResultObjectByIndex(index) ?? string.Empty;
                 BatchRequestMessageList messages;
 
                 // An index with no recorded messages counts as succeeded. Index is stored 1-based,

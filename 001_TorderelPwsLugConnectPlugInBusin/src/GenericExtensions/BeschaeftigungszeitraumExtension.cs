@@ -41,15 +41,15 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
             // "5" form "3000000000005" before parsing.
             var objectId = requestContext.ContextGraph.GetElementByType(typeof(Client)).FilterId +
                            filterId.PadLeft(12, '0');
-            var tmp = OMObjectId.CreateInstance();
+            var omObjectId = OMObjectId.CreateInstance();
             // If SetFromSQL rejects the string, the request stops with a TechnicalException;
             // otherwise ConvToStr gives the text placed in the filter.
-            if (!tmp.SetFromSQL(objectId))
+            if (!omObjectId.SetFromSQL(objectId))
             {
                 throw new TechnicalException(GeneralConstants.Messages.MalformedObjectId(objectId));
             }
 
-            return string.Format(CultureInfo.InvariantCulture, "(objectId = '{0}')", tmp.ConvToStr());
+            return string.Format(CultureInfo.InvariantCulture, "(objectId = '{0}')", omObjectId.ConvToStr());
         }
     }
 }

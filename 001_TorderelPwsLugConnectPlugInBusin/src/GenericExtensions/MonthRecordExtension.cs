@@ -71,7 +71,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
         {
             // Request date from client entity
             var clientElement = requestContext.BusinessObjectHierarchy.GetElementByType(typeof(Client));
-            string str;
+            string requestDateString;
             // The accounting-date wrapper is released on every way out, returns and throws included.
             using (var clientRequestDate = Abrechnungsdatum.CreateInstance())
             {
@@ -113,11 +113,11 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
                 clientRequestDate.Assign(requestDate);
 
                 // Store request date to month record in connect format
-                clientRequestDate.ConvToOFL(out str, GeneralConstants.DateTimeConverter.OutputFormatDate);
+                clientRequestDate.ConvToOFL(out requestDateString, GeneralConstants.DateTimeConverter.OutputFormatDate);
                 var monthRecordElement = requestContext.BusinessObjectHierarchy.GetElementByType(BusinessObjectType);
                 if (monthRecordElement != null)
                 {
-                    requestContext.CielMainService.SetAttribute(monthRecordElement.PersAggHandle, "Abr_Datum", str, OMCheckIntensity.CreateInstance(OMCheckIntensity.ECheckIntensity.MINIMAL));
+                    requestContext.CielMainService.SetAttribute(monthRecordElement.PersAggHandle, "Abr_Datum", requestDateString, OMCheckIntensity.CreateInstance(OMCheckIntensity.ECheckIntensity.MINIMAL));
                 }
                 else
                 {

@@ -44,17 +44,17 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
                 return;
             }
 
-            var str = (string)outputValue;
+            var legalTreatment = (string)outputValue;
             // The text is replaced by a boolean under the same key: the "ost" text becomes true
             // and the "west" text false. The old entry is removed first so the new one takes its
             // place, and any other text fails as an unknown enum value.
-            if (string.CompareOrdinal(str, "anwendung_der_sv_bestimmungen_ost") == 0)
+            if (string.CompareOrdinal(legalTreatment, "anwendung_der_sv_bestimmungen_ost") == 0)
             {
                 requestContext.ValueDictionary.RemoveElement(5928);
                 requestContext.ValueDictionary.Add(5928, true,
                     "LegalTreatment");
             }
-            else if (string.CompareOrdinal(str, "anwendung_der_sv_bestimmungen_west") == 0)
+            else if (string.CompareOrdinal(legalTreatment, "anwendung_der_sv_bestimmungen_west") == 0)
             {
                 requestContext.ValueDictionary.RemoveElement(5928);
                 requestContext.ValueDictionary.Add(5928,
@@ -62,7 +62,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
             }
             else
             {
-                throw new ConceptualException(GeneralConstants.Messages.EnumNotFound(str));
+                throw new ConceptualException(GeneralConstants.Messages.EnumNotFound(legalTreatment));
             }
         }
 

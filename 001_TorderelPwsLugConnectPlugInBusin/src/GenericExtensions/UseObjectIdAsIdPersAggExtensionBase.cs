@@ -26,15 +26,15 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
             // characters are not shortened.
             var objectId = requestContext.ContextGraph.GetElementByType(typeof(Client)).FilterId +
                            filterId.PadLeft(12, '0');
-            var tmp = OMObjectId.CreateInstance();
+            var omObjectId = OMObjectId.CreateInstance();
             // A string that SetFromSQL rejects stops the request with a TechnicalException naming
             // the built id.
-            if (!tmp.SetFromSQL(objectId))
+            if (!omObjectId.SetFromSQL(objectId))
             {
                 throw new TechnicalException(GeneralConstants.Messages.MalformedObjectId(objectId));
             }
 
-            return string.Format(CultureInfo.InvariantCulture, "(objectId = '{0}')", tmp.ConvToStr());
+            return string.Format(CultureInfo.InvariantCulture, "(objectId = '{0}')", omObjectId.ConvToStr());
         }
     }
 }

@@ -65,11 +65,11 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
                 return;
             }
 
-            var str = (string)outputValue;
+            var premiumMode = (string)outputValue;
             // Both automatic modes map to the same internal text and differ only in entry 12575:
             // "automatisch_berechnet" gives false and "automatisch_mit_zuschuss_auf_entgelt" gives
             // true.
-            if (string.CompareOrdinal(str, "automatisch_berechnet") == 0)
+            if (string.CompareOrdinal(premiumMode, "automatisch_berechnet") == 0)
             {
                 requestContext.ValueDictionary.RemoveElement(9580);
                 requestContext.ValueDictionary.Add(9580,
@@ -78,7 +78,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
                 requestContext.ValueDictionary.Add(12575,
                     false, "IsPaidByEmployee");
             }
-            else if (string.CompareOrdinal(str, "automatisch_mit_zuschuss_auf_entgelt") == 0)
+            else if (string.CompareOrdinal(premiumMode, "automatisch_mit_zuschuss_auf_entgelt") == 0)
             {
                 requestContext.ValueDictionary.RemoveElement(9580);
                 requestContext.ValueDictionary.Add(9580,
@@ -87,7 +87,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
                 requestContext.ValueDictionary.Add(12575,
                     true, "IsPaidByEmployee");
             }
-            else if (string.CompareOrdinal(str, "manuell_mit_betragsangabe") == 0)
+            else if (string.CompareOrdinal(premiumMode, "manuell_mit_betragsangabe") == 0)
             {
                 // The manual mode maps to its own internal text with entry 12575 set to false; any
                 // other text fails as an unknown enum value.
@@ -100,7 +100,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
             }
             else
             {
-                throw new ConceptualException(GeneralConstants.Messages.EnumNotFound(str));
+                throw new ConceptualException(GeneralConstants.Messages.EnumNotFound(premiumMode));
             }
         }
 

@@ -5,21 +5,21 @@ using Torderel.Connect.Contracts;
 
 namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 {
-	sealed class EmplyomentPeriodExtension : BusinessObjectExtensionBase
+	sealed class EmploymentPeriodExtension : BusinessObjectExtensionBase
 	{
 		public override Type BusinessObjectType => typeof(EmploymentPeriod);
 
 		public override void OnDataTransferObjectCreated(RequestContext requestContext, ServiceBusObject dataTransferObject)
 		{
-			var emploment = dataTransferObject as EmploymentPeriod;
-			if (emploment == null)
+			var employment = dataTransferObject as EmploymentPeriod;
+			if (employment == null)
 			{
 				return;
 			}
 
-			if (emploment.Id != null)
+			if (employment.Id != null)
 			{
-				emploment.Id = emploment.Id.Substring(emploment.Id.Length - 12, 12).TrimStart('0');
+				employment.Id = employment.Id.Substring(employment.Id.Length - 12, 12).TrimStart('0');
 			}
 
 			requestContext.ResultList.Add(dataTransferObject);
