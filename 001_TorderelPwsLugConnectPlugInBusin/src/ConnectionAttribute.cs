@@ -89,7 +89,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             // WRAP_CIEL_OK is turned into an exception.
             if (requestContext.CielMainService.SetConnection(authorizationHandle, connectionUpdateInfo, OMCheckIntensity.CreateInstance(OMCheckIntensity.ECheckIntensity.CIL_WRAP_CHECK_SILENT_ERROR_FRE)) != CIELDefines.WRAP_CIEL_OK)
             {
-                if (FieldId != -1)
+                if (FieldId != UndefinedFieldId)
                 {
                     throw new TechnicalException(GeneralConstants.Messages.OneOfFieldsCouldNotBeSet(attributeList.Select(a => requestContext.ValueDictionary.GetFieldName(a.FieldId))));
                 }
@@ -265,10 +265,10 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
         }
 
         /// <summary>
-        /// -1 marks this attribute as having no single field. FieldIds supplies the field ids of
-        /// all its sub-attributes instead.
+        /// UndefinedFieldId marks this attribute as having no single field. FieldIds supplies the
+        /// field ids of all its sub-attributes instead.
         /// </summary>
-        public override int FieldId => -1;
+        public override int FieldId => UndefinedFieldId;
         public override IEnumerable<int> FieldIds => attributeList.SelectMany(a => a.FieldIds);
 
         public override int ClassId => StimMetaAttribute.AttributeClassId;

@@ -33,8 +33,6 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             return valueDictionary.TryGetValue(key, out value);
         }
 
-        public bool TryGetValue(uint key, out object value) => TryGetValue((int)key, out value);
-
         public string GetFieldName(int key)
         {
             string result;
@@ -70,8 +68,6 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             reverseFieldIdLookup.Remove(key);
             return valueDictionary.Remove(key);
         }
-
-        public bool RemoveElement(uint key) => RemoveElement((int)key);
 
         IEnumerator IEnumerable.GetEnumerator()
         {

@@ -127,7 +127,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.BusinessActions
         static CDLCIEL_HandleAggHandle CreateEmployeeHandle(RequestContext requestContext, CDLCIEL_HandleAggHandle clientHandle)
         {
             CDLCIEL_HandleAggHandle newEmployeeHandle = CDLCIEL_HandleAggHandle.CreateInstance();
-            const ushort persAggKnz = 550; //Create instance of a new employee (see documentation on CIEL.dll functions)
+            const ushort persAggKnz = (ushort)ClassID.MITARBEITER; //Create instance of a new employee (see documentation on CIEL.dll functions)
             //sort only by key, to not display all employees
             //EOF: the client has no employees yet, and the handle stays bound for the new one
             int result = requestContext.CielMainService.CreateNewPersAgg(persAggKnz, null, clientHandle, "Arbeitnehmer", null, newEmployeeHandle, CIELDefines.WRAP_CIEL_DEFAULT_SORT_KEY);
@@ -148,7 +148,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.BusinessActions
             // '12''3'.
             string clientNumber = (Convert.ToString(client.Number, CultureInfo.InvariantCulture) ?? String.Empty).Replace("'", "''");
             CDLCIEL_StrResultsetFilter filter = CDLCIEL_StrResultsetFilter.CreateInstance(String.Format(CultureInfo.InvariantCulture, "MDT_Nr = '{0}'", clientNumber));
-            const ushort persAggKnz = 714; //show all agreements
+            const ushort persAggKnz = (ushort)ClassID.MANDANT; //show all agreements
             CDLCIEL_HandleAggHandle clientHandle = CDLCIEL_HandleAggHandle.CreateInstance();
             // Any status other than WRAP_CIEL_OK ends the whole action before the employee handle
             // is created.

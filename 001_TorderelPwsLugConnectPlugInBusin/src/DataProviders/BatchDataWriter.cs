@@ -29,7 +29,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
     internal sealed class BatchDataWriter : DataWriter
     {
         /// <summary>
-        /// Shared with the per-element pipeline through RequestContext["BatchRequestContext"];
+        /// Shared with the per-element pipeline through RequestContext[GenericKeyConstants.BatchRequestContext];
         /// holds the current element index and the batch size.
         /// </summary>
         private BatchRequestContext batchRequestContext;
@@ -194,7 +194,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
         /// </summary>
         protected override void RequestContextInitialized()
         {
-            this.RequestContext["BatchRequestContext"] = this.batchRequestContext;
+            this.RequestContext[GenericExtensions.GenericKeyConstants.BatchRequestContext] = this.batchRequestContext;
             // The lambda reads the field each time it runs, so results go to whichever element
             // DoExecute is processing at that moment.
             this.RequestContext.ResultList.SetIndexer(() => this.batchRequestContext.BatchObjectIndex);

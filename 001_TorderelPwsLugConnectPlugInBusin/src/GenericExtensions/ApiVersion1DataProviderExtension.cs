@@ -24,7 +24,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 
         public override ProcessMessage OnCreateMessage(RequestContext requestContext, ProcessMessage message)
         {
-            var batchRequestContext = requestContext["BatchRequestContext"] as BatchRequestContext;
+            var batchRequestContext = requestContext[GenericKeyConstants.BatchRequestContext] as BatchRequestContext;
 
             // A negative BatchObjectIndex leaves the message as created; index 0 turns "text" into
             // "[#1] text".

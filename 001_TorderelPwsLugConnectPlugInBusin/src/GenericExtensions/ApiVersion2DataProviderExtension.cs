@@ -26,7 +26,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 
         public override ProcessMessage OnCreateMessage(RequestContext requestContext, ProcessMessage message)
         {
-            var batchRequestContext = requestContext["BatchRequestContext"] as BatchRequestContext;
+            var batchRequestContext = requestContext[GenericKeyConstants.BatchRequestContext] as BatchRequestContext;
 
             // A negative BatchObjectIndex means no element is current, so the message is neither
             // stored nor prefixed.
@@ -45,7 +45,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 
         public override Connect.Contracts.ServiceBusObject CreateBatchResult(RequestContext requestContext, Type batchObjectType)
         {
-            var batchRequestContext = requestContext["BatchRequestContext"] as BatchRequestContext;
+            var batchRequestContext = requestContext[GenericKeyConstants.BatchRequestContext] as BatchRequestContext;
 
             // This is checked before the type, so outside a batch a null type returns null instead
             // of throwing.

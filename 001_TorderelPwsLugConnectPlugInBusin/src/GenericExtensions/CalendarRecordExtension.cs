@@ -59,7 +59,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 
 			requestContext.CielMainService.ErmittleAktAbrDatum(clientElement.PersAggHandle, monthOfEmergenceLast);
 			
-			if (!requestContext.ValueDictionary.TryGetValue((uint)FieldIdentifier.DateOfEmergence, out var parameterDate))
+			if (!requestContext.ValueDictionary.TryGetValue((int)FieldIdentifier.DateOfEmergence, out var parameterDate))
 			{
 				return;
 			}
@@ -97,7 +97,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 
 			requestContext.ValueDictionary.Add(FieldIdentifier.AccountingDay, (short)parameterMonth.Day, "date_of_emergence");
 
-			if (requestContext.ValueDictionary.RemoveElement((uint)FieldIdentifier.DateOfEmergence))
+			if (requestContext.ValueDictionary.RemoveElement((int)FieldIdentifier.DateOfEmergence))
 			{
 				requestContext.ValueDictionary.Add(FieldIdentifier.DateOfEmergence, parameterMonth.ToString("yyyy-MM", CultureInfo.InvariantCulture), "date_of_emergence");
 			}

@@ -33,7 +33,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 				return;
 			}
 
-			requestContext.ValueDictionary.TryGetValue((uint)CIELFieldIdEnumeration.EKfdurchS, out var newId);
+			requestContext.ValueDictionary.TryGetValue((int)FieldIdentifier.HourlyWageSource, out var newId);
 
 			if (!EnumConversion.ConversionPwsToApi.TryGetValue((int)FieldIdentifier.HourlyWageSource, out var conversionElements))
 			{
