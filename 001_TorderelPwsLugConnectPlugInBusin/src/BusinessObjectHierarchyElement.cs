@@ -150,8 +150,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             {
                 throw new TechnicalException(GeneralConstants.Messages.InvalidFieldIdGlobal(FieldId));
             }
-            var persAgg = field.GetOwnerGroup().GetMetaPersAgg(field.AttriplexRoot);
-            MetaPersAgg = persAgg;
+            MetaPersAgg = field.GetOwnerGroup().GetMetaPersAgg(field.AttriplexRoot);
             DataProviderBase.ValidateField(FilterId, field.AttributeClassId, "Id");
         }
 

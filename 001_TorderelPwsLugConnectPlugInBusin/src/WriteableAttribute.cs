@@ -109,7 +109,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
                 success = dtShort.IsCorrect(shortValue);
                 if (success)
                 {
-                    dtShort.Assign((short)value);
+                    dtShort.Assign(shortValue);
                 }
             }
             else if (DTChar.IsOfType(result))

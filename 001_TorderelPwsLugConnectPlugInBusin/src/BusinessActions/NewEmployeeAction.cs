@@ -172,10 +172,8 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.BusinessActions
             resultObject.Surname = buffer;
             requestContext.CielMainService.GetAttribute(newEmployeeHandle, "Vorname von Name von MA_Allgemeine_Daten", out buffer);
             resultObject.FirstName = buffer;
-            // The number is assigned through a cast to BusinessObject, so it is stored in that
-            // base type's Id.
             requestContext.CielMainService.GetAttribute(newEmployeeHandle, "Mitarbeiternummer", out buffer);
-            ((BusinessObject)resultObject).Id = buffer;
+            resultObject.Id = buffer;
 
             // ResultList is the only place the created employee is returned to the caller.
             requestContext.ResultList.Add(resultObject);

@@ -405,7 +405,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
 
             // The trace scope is named after the concrete provider type and covers initialization,
             // every data path and cleanup.
-            using (var tOP = new TraceScope(Cnet.RttOpCodes.LugConnectPlugInComponent.LugConnectPlugInBusinessModule.ExecuteBusinessSubject, this.GetType().Name))
+            using (new TraceScope(Cnet.RttOpCodes.LugConnectPlugInComponent.LugConnectPlugInBusinessModule.ExecuteBusinessSubject, this.GetType().Name))
             {
                 if (!Initialize())
                 {
@@ -443,9 +443,9 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
                                 {
                                     // Each path gets its own protocol handler and wrapper lifetime
                                     // scope. Both are disposed before the path is closed.
-                                    using (var lugProtocolHandler = new BaseDataProtocolHandler())
+                                    using (new BaseDataProtocolHandler())
                                     {
-                                        using (var wrapperLifetimeManager = new WrapperLifetimeManager())
+                                        using (new WrapperLifetimeManager())
                                         {
                                             DoExecute();
                                         }
@@ -467,9 +467,9 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.DataProviders
                             // call throws is handled by the catch blocks below.
                             LugEnvironment.OpenDataPath(this.currentDataPath);
 
-                            using (var lugProtocolHandler = new BaseDataProtocolHandler())
+                            using (new BaseDataProtocolHandler())
                             {
-                                using (var wrapperLifetimeManager = new WrapperLifetimeManager())
+                                using (new WrapperLifetimeManager())
                                 {
                                     DoExecute();
                                 }

@@ -45,7 +45,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
 				using (var strResultsetFilter = CDLCIEL_StrResultsetFilter.CreateInstance(builder.ToString()))
 				{
 					var filter = CDLCIEL_ResultsetFilter.GetFilterString(null, parameter.PersAggFilter, strResultsetFilter);
-					parameter.PersAggFilter = (CDLCIEL_ResultsetFilter) CDLCIEL_StrResultsetFilter.CreateInstance(filter);
+					parameter.PersAggFilter = CDLCIEL_StrResultsetFilter.CreateInstance(filter);
 				}
 			}
 		}
