@@ -76,9 +76,8 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business
             }
             var authorizationHandle = hierarchyElement.PersAggHandle;
 
-            // A list filled only through Add keeps Capacity 0 only when nothing was added, so this
-            // throws when the connection has no editable sub-field to write.
-            if (attributeList.Capacity == 0)
+            // Throws when the connection has no editable sub-field to write.
+            if (attributeList.Count == 0)
             {
                 throw new TechnicalException(GeneralConstants.Messages.FieldCouldNotBeSet(requestContext.ValueDictionary.GetFieldName(FieldId)));
             }

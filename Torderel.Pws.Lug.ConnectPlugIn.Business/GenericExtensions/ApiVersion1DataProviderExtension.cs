@@ -54,7 +54,7 @@ namespace Torderel.Pws.Lug.ConnectPlugIn.Business.GenericExtensions
                 throw new TechnicalException(GeneralConstants.Messages.InvalidBatchObjectType);
             }
 
-            var propertyInfo = batchResult.GetType().GetProperty("BatchList");
+            var propertyInfo = batchResult.GetType().GetProperty(nameof(BatchObjectBase.BatchList));
             if (propertyInfo == null)
             {
                 throw new TechnicalException(GeneralConstants.Messages.InvalidBatchList);
