@@ -322,11 +322,11 @@ namespace Torderel.Pws.Lug.Bazi.Data
                     // packageCounter holds the number of packages started before this one, so the
                     // first package shows 0 as its index; with three packages the indices are 0, 1
                     // and 2 out of 3.
-                    currentProgressMessageTemplate = string.Format(CultureInfo.CurrentUICulture, Resources.CopyProgressText, (int)packageCounter, (int)packageCount, packageDescription.LogicalName);
+                    currentProgressMessageTemplate = string.Format(CultureInfo.CurrentUICulture, Resources.CopyProgressText, (int)packageCounter, packageCount, packageDescription.LogicalName);
                     // The literal text {0} is passed as the row-count argument, so the formatted
                     // result keeps a {0} placeholder that the callback fills with the row count
                     // later.
-                    currentProgressMessageTemplateWithRows = string.Format(CultureInfo.CurrentUICulture, Resources.CopyProgressTextWithRows, (int)packageCounter, (int)packageCount, packageDescription.LogicalName, "{0}");
+                    currentProgressMessageTemplateWithRows = string.Format(CultureInfo.CurrentUICulture, Resources.CopyProgressTextWithRows, (int)packageCounter, packageCount, packageDescription.LogicalName, "{0}");
                     // packageCounter is a float, so this is a fractional division taken before the
                     // increment. With 4 packages the shares are 0, 0.25, 0.5 and 0.75, and no
                     // package reports 1.0.

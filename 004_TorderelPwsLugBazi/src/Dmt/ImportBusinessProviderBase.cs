@@ -258,7 +258,7 @@ namespace Torderel.Pws.Lug.Bazi.Dmt
 
             // Null when there is no work item or its state holds no ProgressProxy under this key.
             // Every progress report then becomes a no-op through the null-conditional calls.
-            Progress = workItem?.State["__Progress__"] as ProgressProxy;
+            Progress = workItem?.State[ProgressProxy.StateKey] as ProgressProxy;
         }
 
         private delegate void ImportDelegate(
